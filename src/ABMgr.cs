@@ -193,8 +193,9 @@ class ABMgr : MonoBehaviour
     {
         foreach(var item in m_abReference)
         {
-            // Matches keys that contain prefix anywhere, not only at the start.
-            if (item.Key.Contains(prefix))
+            // Matches keys that contain prefix anywhere, not only at the start. A missing bundle is
+            // cached as null: it has nothing to unload and is only forgotten below.
+            if (item.Key.Contains(prefix) && item.Value != null)
             {
 				item.Value.Unload(unloadmode);
             }
