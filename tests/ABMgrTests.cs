@@ -5,15 +5,6 @@ using Xunit;
 public class ABMgrTests : Scene
 {
     [Fact]
-    public void LoadDepsRecordsIndirectDependencies()
-    {
-        start();
-        Assert.True(File.Exists(Path.Combine(writable, "StreamingAssets.manifest")));
-        Assert.NotNull(ABMgr.getInstance().loadAssetBundle("a"));
-        Assert.True(File.Exists(Path.Combine(writable, "c")));
-    }
-
-    [Fact]
     public void AManifestThatCannotLoadIsDeletedAndLoadsGoOnWithNoDependencies()
     {
         File.Copy(Path.Combine(packed, "StreamingAssets"), Path.Combine(writable, "StreamingAssets"));
@@ -25,11 +16,13 @@ public class ABMgrTests : Scene
     }
 
     [Fact]
-    public void LoadAssetBundleLoadsDependenciesAndCaches()
+    public void LoadAssetBundleLoadsIndirectDependenciesAndCaches()
     {
         start();
+        Assert.True(File.Exists(Path.Combine(writable, "StreamingAssets.manifest")));
         AssetBundle a = ABMgr.getInstance().loadAssetBundle("A");
         Assert.NotNull(a);
+        Assert.True(File.Exists(Path.Combine(writable, "c")));
         // The stand-in refuses a second load of one file, so these come from the cache.
         Assert.Same(a, ABMgr.getInstance().loadAssetBundle("a"));
         Assert.NotNull(ABMgr.getInstance().loadAssetBundle("c"));
