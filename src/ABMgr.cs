@@ -295,7 +295,7 @@ class ABMgr : MonoBehaviour
         getFileData(path, getFileDataResult, callback, deps);
     }
 
-    IEnumerator loadAsstBundleFromFile(string path, Action<AssetBundle> callback, List<string> deps)
+    IEnumerator loadAssetBundleFromFile(string path, Action<AssetBundle> callback, List<string> deps)
     {
         if (m_waiting.ContainsKey(path))
         {
@@ -378,7 +378,7 @@ class ABMgr : MonoBehaviour
 
     void getFileDataResult(string path, Action<AssetBundle> callback, List<string> deps)
     {
-        StartCoroutine(loadAsstBundleFromFile(path, callback, deps));
+        StartCoroutine(loadAssetBundleFromFile(path, callback, deps));
     }
 
     void getFileData(string path, Action<string, Action<AssetBundle>, List<string>> callback, Action<AssetBundle> loadcallback, List<string> deps)
